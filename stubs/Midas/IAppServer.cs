@@ -1,0 +1,24 @@
+// Sustituto de la importación de la librería de tipos Midas de Borland: la interface IAppServer
+// que entrega el cliente Delphi. Solo declara los miembros AS_* que KNmMctic implementa.
+namespace Midas
+{
+    /// <summary>
+    /// Interface IAppServer del cliente MIDAS
+    /// </summary>
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+
+        object AS_DataRequest(string ProviderName, object Data);
+
+        object AS_GetProviderNames();
+
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
