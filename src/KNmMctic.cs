@@ -145,10 +145,7 @@ namespace KNmMcticBD
             catch (TimeoutException t)
             {
                 InicializaServer();
-                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                    return DBNull.Value;
-                return result;
+                throw new COMException(t.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -403,13 +400,13 @@ namespace KNmMcticBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException t)
             {
                 p_data_out = 0;
                 p_txtError = t.Message;
-                return 0;
+                return 1;
             }
             catch (global::System.Exception ex) { throw new COMException(ex.Message); }
         }
@@ -630,11 +627,7 @@ namespace KNmMcticBD
             catch (TimeoutException t)
             {
                 InicializaServer();
-                object[] pData = (object[])pDataIN;
-                object[] ouput;
-                int result = this.com.EjecutarSQL(pData, out ouput, out pStError);
-                pDataOUT = ouput;
-                return result;
+                throw new COMException(t.GetType().FullName + "  " + Message);
             }
             catch (global::System.Exception ex)
             {

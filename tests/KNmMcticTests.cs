@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -79,6 +80,19 @@ namespace KNmMcticBD.Tests
             return (object[])salida;
         }
 
+        /// <summary>
+        /// Consulta que tarda más que el tiempo de espera que deja Acortar
+        /// </summary>
+        const string Lenta = "(with recursive c(x) as (select 1 union all select x + 1 from c where x < 6000000) select count(*) from c)";
+
+        /// <summary>
+        /// Deja al canal del cliente un cuarto de segundo de espera por llamado
+        /// </summary>
+        static void Acortar(KNmMctic cliente)
+        {
+            ((IContextChannel)typeof(KNmMctic).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente)).OperationTimeout = TimeSpan.FromSeconds(0.25);
+        }
+
         static DataTable Tabla(object xml)
         {
             DataTable tabla = new DataTable();
@@ -99,6 +113,10 @@ namespace KNmMcticBD.Tests
             cliente.Set_Appserver(servidor.Direccion.Replace("AppServer", ""), "AppServer");
             Assert.Equal(0, cliente.ProgramLogin(new object[] { "1010", "clave" }, out salida, out error));
             Assert.Equal(new object[] { "1010" }, (object[])salida);
+
+            servidor.Reiniciar();
+            Assert.Equal(1, cliente.ProgramLogin(new object[] { "1010", "clave" }, out salida, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]
@@ -169,6 +187,10 @@ namespace KNmMcticBD.Tests
             string error;
             Assert.Equal(1, cliente.EjecutarSQL(new object[] { "select * from no_existe" }, out salida, out error));
             Assert.Contains("no_existe", error);
+
+            Acortar(cliente);
+            Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "insert into sql_prueba values(3, " + Lenta + ")" }, out salida, out error));
+            Assert.Equal(new object[] { new object[] { 1L } }, Filas(cliente, "select count(*) from sql_prueba where id = 3"));
         }
 
         [Fact]
@@ -198,6 +220,11 @@ namespace KNmMcticBD.Tests
             tabla.WriteXml(delta, XmlWriteMode.WriteSchema);
             Assert.Equal(DBNull.Value, appServer.AS_ApplyUpdates("clientes", delta.ToString(), -1, out errores, ref owner));
             Assert.Equal(new object[] { new object[] { 1L }, new object[] { 2L }, new object[] { 4L } }, Filas(cliente, "select id from clientes order by id"));
+
+            Filas(cliente, "create trigger clientes_lento after insert on clientes begin select " + Lenta + "; end");
+            Acortar(cliente);
+            Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("clientes", delta.ToString(), -1, out errores, ref owner));
+            Assert.Equal(new object[] { new object[] { 2L } }, Filas(cliente, "select count(*) from clientes where id = 4"));
         }
 
         [Fact]
@@ -209,7 +236,7 @@ namespace KNmMcticBD.Tests
             servidor.Reiniciar();
             cliente.AS_GetRecords("programas", -1, out registros, 0, "", ref parametros, ref owner);
             servidor.Reiniciar();
-            Assert.Equal(new object[] { new object[] { 1L } }, Filas(cliente, "select 1"));
+            Assert.Equal(1, Tabla(cliente.AS_GetRecords("", -1, out registros, 0, "select 1", ref parametros, ref owner)).Rows.Count);
         }
 
         [Fact]
