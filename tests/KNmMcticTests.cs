@@ -7,13 +7,15 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.ServiceModel.Dispatcher;
 using AppServer;
 using Xunit;
 
 namespace KNmMcticBD.Tests
 {
     /// <summary>
-    /// Abre el AppServer sustituto en loopback, una vez para todas las pruebas
+    /// Abre el AppServer sustituto en loopback, uno por prueba: Mono deja de aceptar
+    /// conexiones en un puerto después de que una sesión se corta sin cerrarse
     /// </summary>
     public class AppServerFixture : IDisposable
     {
@@ -34,29 +36,29 @@ namespace KNmMcticBD.Tests
         /// </summary>
         public void Reiniciar()
         {
+            Dispose();
             Host.Abort();
             Host = AppServerService.Abrir(Direccion);
         }
 
+        /// <summary>
+        /// Cierra el puerto y deja las sesiones: Mono termina el proceso si detiene el puerto
+        /// dentro de Abort cuando llega una conexión, o si corta una sesión que espera un mensaje
+        /// </summary>
         public void Dispose()
         {
-            Host.Abort();
+            foreach (ChannelDispatcher despachador in Host.ChannelDispatchers)
+                despachador.Listener.Close();
         }
     }
 
-    [CollectionDefinition("AppServer")]
-    public class AppServerCollection : ICollectionFixture<AppServerFixture>
+    public class KNmMcticTests : IDisposable
     {
-    }
+        readonly AppServerFixture servidor = new AppServerFixture();
 
-    [Collection("AppServer")]
-    public class KNmMcticTests
-    {
-        readonly AppServerFixture servidor;
-
-        public KNmMcticTests(AppServerFixture servidor)
+        public void Dispose()
         {
-            this.servidor = servidor;
+            servidor.Dispose();
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using KNmMcticBD.ServiceReference;
 using Mono.Data.Sqlite;
 
@@ -70,6 +71,8 @@ namespace AppServer
             }
             ServiceHost host = new ServiceHost(typeof(AppServerService));
             host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(), direccion);
+            // Mono atiende por omisión 10 sesiones a la vez, y el cliente que sigue espera sin fin
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = int.MaxValue });
             host.Open();
             return host;
         }
