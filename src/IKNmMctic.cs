@@ -16,9 +16,9 @@ namespace KNmMcticBD
         /// <summary>
         /// Método encargado de sobrepasar el facto de seguridad y realizar un llamado al metodo ProgramLogin 
         /// </summary>
-        /// <param name="valueA">Dirección donde se encuentra el appserver</param>
-        /// <param name="valueB">Dirección donde se encuentra el servidor</param>
-        void Set_Appserver(string valueA, string valueB);
+        /// <param name="direccionAppServer">Dirección donde se encuentra el appserver</param>
+        /// <param name="direccionServidor">Dirección donde se encuentra el servidor</param>
+        void Set_Appserver(string direccionAppServer, string direccionServidor);
 
         /// <summary>
         /// Método encargado de ingresar validando la cedula y la contraseña, recibe como parametro un arrelgo el cual valida

@@ -38,14 +38,14 @@ namespace KNmMcticBD
         string g_Txterror;
 
         /// <summary>
-        /// Representa la dirección de conexión card del servicio para su uso en la re-conexion con los servicios.
-        /// </summary>
-        string g_valueA;
-
-        /// <summary>
         /// Representa la dirección de conexión del appserver para su uso en la re-conexion con los servicios.
         /// </summary>
-        string g_valueB;
+        string g_direccionAppServer;
+
+        /// <summary>
+        /// Representa la dirección de conexión del servidor para su uso en la re-conexion con los servicios.
+        /// </summary>
+        string g_direccionServidor;
 
         /// <summary>
         /// Representa el mensaje que se muestra al superar el timeOut
@@ -68,7 +68,7 @@ namespace KNmMcticBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccionAppServer, g_direccionServidor);
 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
@@ -77,14 +77,14 @@ namespace KNmMcticBD
         /// <summary>
         /// Método que realiza la llamada en el canal seguro wcf de la conexion con el servicio name space
         /// </summary>
-        /// <param name="valueA">dirección de conexión del appserver</param>
-        /// <param name="valueB">dirección de conexión card</param>
-        public void Set_Appserver(string valueA, string valueB)
+        /// <param name="direccionAppServer">dirección de conexión del appserver</param>
+        /// <param name="direccionServidor">dirección de conexión del servidor</param>
+        public void Set_Appserver(string direccionAppServer, string direccionServidor)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_direccionAppServer = direccionAppServer;
+            g_direccionServidor = direccionServidor;
 
-            ServiceWrapper<KNmMcticBD.ServiceReference.IAppServerService> conexion = new ServiceWrapper<KNmMcticBD.ServiceReference.IAppServerService>(valueA, valueB);
+            ServiceWrapper<KNmMcticBD.ServiceReference.IAppServerService> conexion = new ServiceWrapper<KNmMcticBD.ServiceReference.IAppServerService>(direccionAppServer, direccionServidor);
             com = conexion.Channel;
         }
 
@@ -432,9 +432,9 @@ namespace KNmMcticBD
             }
             try
             {
-                object[] ouput;
-                int result = this.com.Generic(pData, out ouput);
-                pDataOUT = ouput;
+                object[] output;
+                int result = this.com.Generic(pData, out output);
+                pDataOUT = output;
                 return result;
             }
             catch (FaultException exf)
@@ -516,9 +516,9 @@ namespace KNmMcticBD
             try
             {
                 object[] input = (object[])pArrPrograma;
-                object[] ouput;
-                this.com.BuscarPathProgramaArreglo(input, pStParams, pStTipUsua, pStCodUsua, out ouput);
-                pDataOUT = ouput;
+                object[] output;
+                this.com.BuscarPathProgramaArreglo(input, pStParams, pStTipUsua, pStCodUsua, out output);
+                pDataOUT = output;
             }
             catch (FaultException exf)
             {
@@ -606,9 +606,9 @@ namespace KNmMcticBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                object[] ouput;
-                int result = this.com.EjecutarSQL(pData, out ouput, out pStError);
-                pDataOUT = ouput;
+                object[] output;
+                int result = this.com.EjecutarSQL(pData, out output, out pStError);
+                pDataOUT = output;
                 return result;
             }
             catch (FaultException exf)
@@ -619,9 +619,9 @@ namespace KNmMcticBD
             {
                 InicializaServer();
                 object[] pData = (object[])pDataIN;
-                object[] ouput;
-                int result = this.com.EjecutarSQL(pData, out ouput, out pStError);
-                pDataOUT = ouput;
+                object[] output;
+                int result = this.com.EjecutarSQL(pData, out output, out pStError);
+                pDataOUT = output;
                 return result;
             }
             catch (TimeoutException t)

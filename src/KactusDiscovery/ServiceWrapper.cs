@@ -22,13 +22,13 @@ namespace KactusDiscovery
         /// <summary>
         /// Constructor de la clase, crea el canal con sesión hacia el appserver
         /// </summary>
-        /// <param name="valueA">Dirección donde se encuentra el appserver</param>
-        /// <param name="valueB">Dirección donde se encuentra el servidor, relativa a valueA; vacía si valueA es completa</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="direccionAppServer">Dirección donde se encuentra el appserver</param>
+        /// <param name="direccionServidor">Dirección donde se encuentra el servidor, relativa a direccionAppServer; vacía si direccionAppServer es completa</param>
+        public ServiceWrapper(string direccionAppServer, string direccionServidor)
         {
-            Uri direccion = new Uri(valueA);
-            if (!String.IsNullOrEmpty(valueB))
-                direccion = new Uri(direccion, valueB);
+            Uri direccion = new Uri(direccionAppServer);
+            if (!String.IsNullOrEmpty(direccionServidor))
+                direccion = new Uri(direccion, direccionServidor);
 
             ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress(direccion));
             Channel = fabrica.CreateChannel();
