@@ -20,7 +20,7 @@ namespace KNmMcticBD
         /// <summary>
         /// Representa el canal de salida del servicio
         /// </summary>
-        private KNmMcticBD.ServiceReference.IAppServerService com;
+        private IAppServerService com;
 
         /// <summary>
         /// Representa los parametros de entrada originales para su uso en la re-conexion con los servicios.
@@ -84,7 +84,7 @@ namespace KNmMcticBD
             g_direccionAppServer = direccionAppServer;
             g_direccionServidor = direccionServidor;
 
-            ServiceWrapper<KNmMcticBD.ServiceReference.IAppServerService> conexion = new ServiceWrapper<KNmMcticBD.ServiceReference.IAppServerService>(direccionAppServer, direccionServidor);
+            ServiceWrapper<IAppServerService> conexion = new ServiceWrapper<IAppServerService>(direccionAppServer, direccionServidor);
             com = conexion.Channel;
         }
 
@@ -134,7 +134,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(exf.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -190,14 +190,14 @@ namespace KNmMcticBD
             {
                 throw new COMException(exf.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
                 Params = "";
                 return result;
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_params, ref OwnerData);
@@ -237,7 +237,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(exf.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_DataRequest(ProviderName, l_data);
@@ -246,7 +246,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(te.GetType().FullName + Message);
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -266,7 +266,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(exf.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetProviderNames();
@@ -275,7 +275,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(te.GetType().FullName + Message);
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -297,7 +297,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(exf.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetParams(ProviderName, ref OwnerData);
@@ -306,7 +306,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(te.GetType().FullName + Message);
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -330,7 +330,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(exf.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -339,7 +339,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(te.GetType().FullName + Message);
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -370,7 +370,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(te.GetType().FullName + Message);
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -408,7 +408,7 @@ namespace KNmMcticBD
                 p_txtError = t.Message;
                 return 1;
             }
-            catch (global::System.Exception ex) { throw new COMException(ex.Message); }
+            catch (Exception ex) { throw new COMException(ex.Message); }
         }
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(te.GetType().FullName + Message);
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -615,7 +615,7 @@ namespace KNmMcticBD
             {
                 throw new COMException(exf.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] pData = (object[])pDataIN;
@@ -629,7 +629,7 @@ namespace KNmMcticBD
                 InicializaServer();
                 throw new COMException(t.GetType().FullName + "  " + Message);
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
