@@ -389,9 +389,8 @@ namespace KNmMcticBD
             {
 
                 g_data_in = p_data_in;
-                object[] input = (object[])p_data_in;
                 object[] output;
-                int result = this.com.ProgramLogin(input, out output, out p_txtError);
+                int result = this.com.ProgramLogin((object[])p_data_in, out output, out p_txtError);
                 p_data_out = output;
                 return result;
             }
@@ -515,9 +514,8 @@ namespace KNmMcticBD
         {
             try
             {
-                object[] input = (object[])pArrPrograma;
                 object[] output;
-                this.com.BuscarPathProgramaArreglo(input, pStParams, pStTipUsua, pStCodUsua, out output);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out output);
                 pDataOUT = output;
             }
             catch (FaultException exf)
@@ -542,10 +540,7 @@ namespace KNmMcticBD
         {
             try
             {
-                object[] pDataEntrada = (object[])pDataIN;
-
-                int result = this.com.GenerarRMT(pDataEntrada);
-                return result;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException exf)
             {
@@ -573,8 +568,7 @@ namespace KNmMcticBD
         {
             try
             {
-                object[] pDataEntrada = (object[])pDataIN;
-                this.com.AsignaEmpresa(pDataEntrada);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException exf)
             {
@@ -605,9 +599,8 @@ namespace KNmMcticBD
         {
             try
             {
-                object[] pData = (object[])pDataIN;
                 object[] output;
-                int result = this.com.EjecutarSQL(pData, out output, out pStError);
+                int result = this.com.EjecutarSQL((object[])pDataIN, out output, out pStError);
                 pDataOUT = output;
                 return result;
             }
@@ -618,9 +611,8 @@ namespace KNmMcticBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] pData = (object[])pDataIN;
                 object[] output;
-                int result = this.com.EjecutarSQL(pData, out output, out pStError);
+                int result = this.com.EjecutarSQL((object[])pDataIN, out output, out pStError);
                 pDataOUT = output;
                 return result;
             }
